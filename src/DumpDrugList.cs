@@ -1,0 +1,12 @@
+using Zalrevel.DrugFileLib;
+using Zalrevel.DrugFileLib.Enumerations;
+
+namespace DrugLib
+{
+    public class DumpDrugList
+    {
+        public DumpDrugList()
+        {
+        }
+    }
+}
