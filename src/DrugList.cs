@@ -473,9 +473,7 @@ namespace DrugLib
 
   
         /// <summary>
-        /// Initialisation is lazy and runs once; getters call it first. getMaxDose, getMaxAmount,
-        /// getRateUnit, getRateTimeUnitName, convertToUnit and convertVolumeToWeight do not call it
-        /// and so depend on an earlier call.
+        /// Initialisation is lazy and runs once; getters call it first.
         /// </summary>
         private void init()
         {
@@ -711,26 +709,31 @@ namespace DrugLib
 
         public double getMaxAmount()
         {
+            init();
             return getAmountFromDose(maxValue.value);
         }
 
         public double getMaxDose()
         {
+            init();
             return maxValue.value;
         }
 
         public Unit getRateUnit()
         {
+            init();
             return defaultValue.unit;
         }
 
         public string getRateTimeUnitName()
         {
+            init();
             return defaultValue.unit.divisor().toString();
         }
 
         public void convertToUnit(Unit unit)
         {           
+            init();
             defaultValue.convertTo(unit);
         }
 
@@ -887,6 +890,7 @@ namespace DrugLib
 
         public void convertVolumeToWeight()
         {
+            init();
             UnitValue weightValue = new UnitValue(defaultValue.value, defaultValue.unit);
             weightValue = weightValue.mul(concentrationValue);
             // The ratio scales the step so it keeps covering the same share of the dose after the

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Windows.Resources;
 
 using Zalrevel.DrugFileLib;
 using Zalrevel.DrugFileLib.Enumerations;

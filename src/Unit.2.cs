@@ -86,7 +86,7 @@ namespace DrugLib {
                 // Both asserts rely on getAsIsoElement always returning a valid element with the
                 // ISO prefix.
                 Custom_Assert.ASSERT(p.Second.isValid());
-                Custom_Assert.ASSERT(p.Second.prefix == UnitPrefixEnum.ISO);
+                Custom_Assert.ASSERT(p.Second.prefix == UnitPrefixEnum.PLAIN);
                 factor *= p.First;
                 isolist.Add(p.Second);
             }
@@ -135,9 +135,8 @@ namespace DrugLib {
         public Pair<double, Unit> getReduced() {
             double factor = 1.0;
             Unit retUnit = new Unit();
-            // This aliases the unit list rather than copying it, so merged elements are erased in
-            // this unit itself and a second call sees the erased slots.
-            List<UnitElement> lue = unit;
+            // Works on a copy of the unit list, so erasing merged elements leaves this unit as it is.
+            List<UnitElement> lue = new List<UnitElement>(unit);
 
             int nElements = lue.Count;
             if (nElements > 0) {
@@ -156,7 +155,7 @@ namespace DrugLib {
                                 Pair<double, UnitElement> p;
                                 p = lue[j].getAsIsoElement();
                                 Custom_Assert.ASSERT(p.Second.isValid());
-                                Custom_Assert.ASSERT(p.Second.prefix == UnitPrefixEnum.ISO);
+                                Custom_Assert.ASSERT(p.Second.prefix == UnitPrefixEnum.PLAIN);
                                 factor *= p.First;
                                 n += p.Second.exponent;
                                 // The merged element is overwritten with a blank element so later
@@ -173,7 +172,7 @@ namespace DrugLib {
                             // A pair that fully cancels adds no element, but its prefix factor
                             // stays in the returned factor.
                             if (n != 0) {
-                                retUnit.unit.Add(new UnitElement(p2.Second.unitType, UnitPrefixEnum.ISO, n));
+                                retUnit.unit.Add(new UnitElement(p2.Second.unitType, UnitPrefixEnum.PLAIN, n));
                             }
                         }
                         else {
@@ -364,41 +363,41 @@ namespace DrugLib {
 
         public bool unitIsRate() {
             // These tests work on the ISO form, so ml/hr counts as a rate and mg counts as weight.
-            return getAsIsoUnit().Second.hasUnitType(UnitEnum.sec, -1);
+            return getAsIsoUnit().Second.hasUnitType(UnitEnum.SECOND, -1);
         }
 
         public bool unitIsVolume() {
-            return (getAsIsoUnit().Second.hasUnitType(UnitEnum.L, 1));
+            return (getAsIsoUnit().Second.hasUnitType(UnitEnum.LITER, 1));
         }
 
         public bool unitIsMol() {
-            return (getAsIsoUnit().Second.hasUnitType(UnitEnum.mol, 1));
+            return (getAsIsoUnit().Second.hasUnitType(UnitEnum.MOL, 1));
         }
 
         public bool unitIsPrPt() //pr patient
         {
-            return (getAsIsoUnit().Second.hasUnitType(UnitEnum.pt, -1));
+            return (getAsIsoUnit().Second.hasUnitType(UnitEnum.VARIABLE, -1));
         }
 
         public bool unitIsWeight() {
-            return (getAsIsoUnit().Second.hasUnitType(UnitEnum.gram, 1));
+            return (getAsIsoUnit().Second.hasUnitType(UnitEnum.GRAM, 1));
         }
 
         public bool unitIsUnit() {
-            return (getAsIsoUnit().Second.hasUnitType(UnitEnum.unit, 1));
+            return (getAsIsoUnit().Second.hasUnitType(UnitEnum.UNIT, 1));
         }
 
         public bool unitIsIU() {
-            return (getAsIsoUnit().Second.hasUnitType(UnitEnum.iu, 1));
+            return (getAsIsoUnit().Second.hasUnitType(UnitEnum.INTERNATIONAL_UNIT, 1));
         }
      
         // function used for segmenter and infinus
         public int getRateSecondsFactor() {
             // This checks the raw elements, not the ISO form, so the time element must appear
             // exactly once with exponent -1.
-            if (hasUnitType(UnitEnum.sec, -1)) return 1;
-            if (hasUnitType(UnitEnum.minut, -1)) return 60;
-            if (hasUnitType(UnitEnum.hour, -1)) return 3600;
+            if (hasUnitType(UnitEnum.SECOND, -1)) return 1;
+            if (hasUnitType(UnitEnum.MINUTE, -1)) return 60;
+            if (hasUnitType(UnitEnum.HOUR, -1)) return 3600;
             return 0;
         }
 #region TO BE REMOVED
@@ -444,27 +443,27 @@ namespace DrugLib {
         // static predefined Units
 
         static public Unit /* KILO, MILLI, MICRO, ISO, NANO, PICO */
-                    ug = new Unit(new UnitElement(UnitEnum.gram, UnitPrefixEnum.MICRO, 1)),
-                    mg = new Unit(new UnitElement(UnitEnum.gram, UnitPrefixEnum.MILLI, 1)),
-                    g = new Unit(new UnitElement(UnitEnum.gram, UnitPrefixEnum.ISO, 1)),
-                    kg = new Unit(new UnitElement(UnitEnum.gram, UnitPrefixEnum.KILO, 1)),
-                    kgPt = new Unit(new UnitElement(UnitEnum.pt, UnitPrefixEnum.KILO, 1)),
-                    l = new Unit(new UnitElement(UnitEnum.L, UnitPrefixEnum.ISO, 1)),
-                    ml = new Unit(new UnitElement(UnitEnum.L, UnitPrefixEnum.MILLI, 1)),
-                    ul = new Unit(new UnitElement(UnitEnum.L, UnitPrefixEnum.MICRO, 1)),
-                    iu = new Unit(new UnitElement(UnitEnum.iu, UnitPrefixEnum.ISO, 1)),
-                    u = new Unit(new UnitElement(UnitEnum.unit, UnitPrefixEnum.ISO, 1)),
-                    procent = new Unit(new UnitElement(UnitEnum.procent, UnitPrefixEnum.ISO, 1)),
-                    mol = new Unit(new UnitElement(UnitEnum.mol, UnitPrefixEnum.ISO, 1)),
-                    mmol = new Unit(new UnitElement(UnitEnum.mol, UnitPrefixEnum.MILLI, 1)),
-                    s = new Unit(new UnitElement(UnitEnum.sec, UnitPrefixEnum.ISO, 1)),
-                    hr = new Unit(new UnitElement(UnitEnum.hour, UnitPrefixEnum.ISO, 1)),
-                    minute = new Unit(new UnitElement(UnitEnum.minut, UnitPrefixEnum.ISO, 1)),
-                    m = new Unit(new UnitElement(UnitEnum.meter, UnitPrefixEnum.ISO, 1)),
-                    inch = new Unit(new UnitElement(UnitEnum.inch, UnitPrefixEnum.ISO, 1)),
-                    cm = new Unit(new UnitElement(UnitEnum.cm, UnitPrefixEnum.ISO, 1)),
-                    km = new Unit(new UnitElement(UnitEnum.meter, UnitPrefixEnum.KILO, 1)),
-                    mius = new Unit(new UnitElement(UnitEnum.METERSQRD, UnitPrefixEnum.ISO, 1));
+                    ug = new Unit(new UnitElement(UnitEnum.GRAM, UnitPrefixEnum.MICRO, 1)),
+                    mg = new Unit(new UnitElement(UnitEnum.GRAM, UnitPrefixEnum.MILLI, 1)),
+                    g = new Unit(new UnitElement(UnitEnum.GRAM, UnitPrefixEnum.PLAIN, 1)),
+                    kg = new Unit(new UnitElement(UnitEnum.GRAM, UnitPrefixEnum.KILO, 1)),
+                    kgPt = new Unit(new UnitElement(UnitEnum.VARIABLE, UnitPrefixEnum.KILO, 1)),
+                    l = new Unit(new UnitElement(UnitEnum.LITER, UnitPrefixEnum.PLAIN, 1)),
+                    ml = new Unit(new UnitElement(UnitEnum.LITER, UnitPrefixEnum.MILLI, 1)),
+                    ul = new Unit(new UnitElement(UnitEnum.LITER, UnitPrefixEnum.MICRO, 1)),
+                    iu = new Unit(new UnitElement(UnitEnum.INTERNATIONAL_UNIT, UnitPrefixEnum.PLAIN, 1)),
+                    u = new Unit(new UnitElement(UnitEnum.UNIT, UnitPrefixEnum.PLAIN, 1)),
+                    procent = new Unit(new UnitElement(UnitEnum.PERCENT, UnitPrefixEnum.PLAIN, 1)),
+                    mol = new Unit(new UnitElement(UnitEnum.MOL, UnitPrefixEnum.PLAIN, 1)),
+                    mmol = new Unit(new UnitElement(UnitEnum.MOL, UnitPrefixEnum.MILLI, 1)),
+                    s = new Unit(new UnitElement(UnitEnum.SECOND, UnitPrefixEnum.PLAIN, 1)),
+                    hr = new Unit(new UnitElement(UnitEnum.HOUR, UnitPrefixEnum.PLAIN, 1)),
+                    minute = new Unit(new UnitElement(UnitEnum.MINUTE, UnitPrefixEnum.PLAIN, 1)),
+                    m = new Unit(new UnitElement(UnitEnum.METER, UnitPrefixEnum.PLAIN, 1)),
+                    inch = new Unit(new UnitElement(UnitEnum.INCH, UnitPrefixEnum.PLAIN, 1)),
+                    cm = new Unit(new UnitElement(UnitEnum.CM, UnitPrefixEnum.PLAIN, 1)),
+                    km = new Unit(new UnitElement(UnitEnum.METER, UnitPrefixEnum.KILO, 1)),
+                    mius = new Unit(new UnitElement(UnitEnum.MILE_US, UnitPrefixEnum.PLAIN, 1));
         #endregion KNOWN UNIT STATICS
 
 

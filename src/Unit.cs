@@ -228,9 +228,10 @@ namespace DrugLib
             try
             {
                 // Relies on the prefix enum values being consecutive in scale order. The cast does
-                // not throw for out-of-range values, so the catch never runs and an invalid prefix
-                // reaches the assert in getAsIsoElement.
+                // not throw for out-of-range values, so a prefix past NANO or GIGA throws here and
+                // the catch keeps the current prefix.
                 newUfixPrefix = (UnitPrefixEnum)((int)prefix + change); // << Swichtchy switchy! Hope it works :-)
+                if (!Enum.IsDefined(typeof(UnitPrefixEnum), newUfixPrefix)) throw new ArgumentOutOfRangeException("change");
             }
             catch (Exception ex)
             {
@@ -247,7 +248,7 @@ namespace DrugLib
             return new Pair<double, UnitElement>(ret, refactored);
         }
 
-        public string toString(bool alwaysPositiveExponent)
+        public string toString(bool alwaysPositiveExponent = false)
         {
             string res ="";
             // An exponent of 0 means the unit is absent and prints as an empty string.

@@ -104,9 +104,9 @@ namespace DrugLib {
                                               Unit.iu.div(Unit.kgPt).div(Unit.hr), //71
                                               Unit.iu.div(Unit.kgPt).div(Unit.minute), //72
                                               Unit.iu.div(Unit.kgPt), //73
-                                              new Unit(new UnitElement (UnitEnum.cm, UnitPrefixEnum.ISO, 2)), //74
+                                              new Unit(new UnitElement (UnitEnum.CM, UnitPrefixEnum.PLAIN, 2)), //74
                                               Unit.ug.div(Unit.hr), //75 Not a real unit, but needed to translate correctly between DrugFile and AnaFysModel
-                                              Unit.ug.div(Unit.hr).div(new Unit(new UnitElement (UnitEnum.cm, UnitPrefixEnum.ISO, 2))), //76 Same here
+                                              Unit.ug.div(Unit.hr).div(new Unit(new UnitElement (UnitEnum.CM, UnitPrefixEnum.PLAIN, 2))), //76 Same here
                                               Unit.inch, //77
                                               Unit.mg.div(Unit.inch) //78 Same here
                                               };
