@@ -227,9 +227,9 @@ namespace DrugLib
             UnitPrefixEnum newUfixPrefix;
             try
             {
-                // Relies on the prefix enum values being consecutive in scale order. The cast does
-                // not throw for out-of-range values, so a prefix past NANO or GIGA throws here and
-                // the catch keeps the current prefix.
+                // Relies on the prefix enum values being consecutive in scale order. The cast
+                // itself does not throw for out-of-range values, so a prefix past NANO or GIGA is
+                // thrown here and the catch keeps the current prefix.
                 newUfixPrefix = (UnitPrefixEnum)((int)prefix + change); // << Swichtchy switchy! Hope it works :-)
                 if (!Enum.IsDefined(typeof(UnitPrefixEnum), newUfixPrefix)) throw new ArgumentOutOfRangeException("change");
             }
