@@ -74,7 +74,7 @@ namespace DrugLib
 
         public UnitValue convertToGramPerKgPerSecond(UnitValue unitValue)
         {
-            return new UnitValue(normalizeUnit(unitValue).value / gramPerKgPerSecond.getAsIsoUnit().First, gramPerKgPerSecond);
+            return normalizeUnit(unitValue).getConvertedTo(gramPerKgPerSecond);
         }
 
         public UnitValue convertFromGramPerKgPerSecond(double isoWeight, Unit targetUnit)
