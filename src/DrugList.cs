@@ -605,15 +605,15 @@ namespace DrugLib
                 // as mg and µg; unrelated units are left as they are.
                 if (!dividend.isSame(defValUnit) && dividend.compatibleWith(defValUnit))
                 {                   
-                    double defValNow = defaultValue.value;
+                    UnitValue oneUnitNow = new UnitValue(1, defaultValue.unit);
                     Unit targetUnit = new Unit(dividend);
                     targetUnit = targetUnit.mul(cptUnit);
                     defaultValue.convertTo(targetUnit);
                     maxValue.convertTo(targetUnit);
-                    // Shifts the decimals by the conversion's power of ten: a default of 0.5 mg
-                    // converted to 500 µg gives log10(0.5/500) = -3, removing three decimals, and
-                    // the clamp below keeps the result at zero or more.
-                    doseDecimals += Convert.ToInt32(Math.Log10(defValNow / defaultValue.value));                    
+                    // Shifts the decimals by the conversion's power of ten, taken from one unit so
+                    // a default of zero shifts too: mg converted to µg gives log10(1000) = 3,
+                    // removing three decimals, and the clamp below keeps the result at zero or more.
+                    doseDecimals -= Convert.ToInt32(Math.Log10(oneUnitNow.getConvertedValue(targetUnit)));                    
                 }
                 // Always set to false, so the default amount is always the dose divided by the
                 // concentration.
@@ -825,9 +825,9 @@ namespace DrugLib
         {
             // The -0.5 shifts rounding so small concentrations get enough decimals: for 0.05,
             // log10 is about -1.3, minus 0.5 gives -1.8, rounding to -2 and showing two decimals;
-            // values of 1 or more show none.
+            // values of 1 or more show none, and so does a value of zero, which has no log10.
             init();
-            int concDecimals = Convert.ToInt32(Math.Log10(concentrationValue.value) - 0.5);
+            int concDecimals = concentrationValue.value > 0 ? Convert.ToInt32(Math.Log10(concentrationValue.value) - 0.5) : 0;
             if (concDecimals < 0)
                 concDecimals *= -1;
             else

@@ -84,7 +84,8 @@ namespace DrugLib
             Zalrevel.DrugFileLib.DrugLib library = new Zalrevel.DrugFileLib.DrugLib();
             // Reads the whole library from the resource embedded in this assembly. If the resource
             // is renamed, the stream will not be found.
-            library.FromXmlStream(Assembly.GetExecutingAssembly().GetManifestResourceStream("DrugLib.Data.DrugLibFile.xml")); // Read all data
+            using (System.IO.Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("DrugLib.Data.DrugLibFile.xml"))
+                library.FromXmlStream(stream); // Read all data
             
             if (library.DrugInfos != null)
                 foreach (DrugInfoType xmlDrugInfo in library.DrugInfos.DrugInfoCol)
@@ -120,9 +121,11 @@ namespace DrugLib
             // whatever DrugInformation set.
             foreach (DrugAdminInfo dai in defaultAdminList)
             {
-                // The indexer throws KeyNotFoundException if an admin entry names a drug that has
-                // no drug info.
-                DrugInformation info = infoList[dai.drugEnum];
+                // An admin entry naming a drug that has no drug info is skipped; insertAdminInfo
+                // has logged it.
+                DrugInformation info;
+                if (!infoList.TryGetValue(dai.drugEnum, out info))
+                    continue;
                 info.inEdition = DrugConfiguration.getIsDrugInCurrentEdition(dai.edition);
                 info.inDemo = dai.inDemo;
             }

@@ -353,8 +353,8 @@ namespace DrugLib {
                 }
             }
             catch {
-                // On an exception bFail keeps its value, so a failure before any mismatch returns
-                // true.
+                // Units that cannot be compared are not the same.
+                bFail = true;
                 LogStream.Log(string.Format("Unable to compare unit {0} with {1}", toString(), u.toString()));
             }
 

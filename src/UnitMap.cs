@@ -199,7 +199,7 @@ namespace DrugLib {
                 case AdminUnitTypeEnum.tiva:
                     return enumerations[12];
                 case AdminUnitTypeEnum.tiva_epi2:
-                    return enumerations[13];
+                    return enumerations[12];
                 default:
                     return enumerations[0];
             }     

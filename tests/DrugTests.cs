@@ -25,6 +25,16 @@ namespace DrugLib.Tests
             return new Concentration(DrugListManager.findDrugAdminInfo(DrugListManager.getDefaultAdminList(), drug, route).DeepCopy());
         }
 
+        /// <summary>
+        /// As fresh, with a default dose of zero.
+        /// </summary>
+        static Concentration freshWithNoDefault(DrugEnum drug, AdminTypeEnum route)
+        {
+            DrugAdminInfo info = DrugListManager.findDrugAdminInfo(DrugListManager.getDefaultAdminList(), drug, route).DeepCopy();
+            info.defaultValue.value = 0;
+            return new Concentration(info);
+        }
+
         [Fact]
         public void DrugLibraryAnswersLookupsFromTheDrugFile()
         {
@@ -188,6 +198,7 @@ namespace DrugLib.Tests
             Assert.Equal("", conc.getAmountUnit());
             Assert.False(conc.amountIsVolume());
             Assert.Equal("1 mg", conc.ToString());
+            Assert.Equal("0 mg", freshWithNoDefault(DrugEnum.Adrenaline, AdminTypeEnum.IntraVenouslyPicture).ToString());
         }
 
         [Fact]
@@ -234,6 +245,10 @@ namespace DrugLib.Tests
 
             conc.convertToUnit(Unit.ug.div(Unit.kgPt).div(Unit.minute));
             Assert.Equal(5, conc.getDefaultDose(), 12);
+
+            Concentration noDefault = freshWithNoDefault(DrugEnum.Dopamine, AdminTypeEnum.AdministerationVenousInfusion);
+            Assert.Equal(0, noDefault.getDefaultDose());
+            Assert.Equal(3, noDefault.getDoseDecimals());
         }
 
         [Fact]

@@ -133,6 +133,7 @@ namespace DrugLib.Tests
             Assert.Equal(new[] { "%" }, UnitMap.Instance.getDrugUnitEnumeration(AdminUnitTypeEnum.INFUSION));
             Assert.Equal(new[] { "IU/mL", "IU/kg/mL" }, UnitMap.Instance.getDrugConcentrationUnitEnumeration(AdminUnitTypeEnum.IU));
             Assert.Null(UnitMap.Instance.getDrugConcentrationUnitEnumeration(AdminUnitTypeEnum.INFUSION));
+            Assert.Equal(new[] { "g/L", "mg/mL", "mcg/mL" }, UnitMap.Instance.getDrugConcentrationUnitEnumeration(AdminUnitTypeEnum.tiva_epi2));
 
             Assert.True(UnitMap.Instance.getUnitFromString("mg/kg").isSame(Unit.mg.div(Unit.kgPt)));
             Assert.True(UnitMap.Instance.getUnitFromString("mcg/kg/min").isSame(Unit.ug.div(Unit.kgPt).div(Unit.minute)));
