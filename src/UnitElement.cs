@@ -106,91 +106,91 @@ namespace DrugLib
         }
 
         /// <summary>
-        /// Guaranteed to be the as-is representation of the unit. This simplifies managing units tremendously.
+        /// Guaranteed to be the ISO representation of the unit. This simplifies managing units tremendously.
         /// </summary>
         /// <returns></returns>
         public Pair<double, UnitElement> getAsIsoElement()
         {
             // Starts at 0 so an unknown prefix is caught by the assert below.
-            double asIsBase = 0;
+            double isoBase = 0;
             switch (prefix) // To base 10
             {
                 case UnitPrefixEnum.NANO:
-                    asIsBase = 1.0 / 1000.0 / 1000.0 / 1000.0;
+                    isoBase = 1.0 / 1000.0 / 1000.0 / 1000.0;
                     break;
                 case UnitPrefixEnum.MICRO:
-                    asIsBase = 1.0 / 1000.0 / 1000.0;
+                    isoBase = 1.0 / 1000.0 / 1000.0;
                     break;
                 case UnitPrefixEnum.MILLI:
-                    asIsBase = 1.0 / 1000.0;
+                    isoBase = 1.0 / 1000.0;
                     break;
                 case UnitPrefixEnum.PLAIN:
-                    asIsBase = 1.0;
+                    isoBase = 1.0;
                     break;
                 case UnitPrefixEnum.KILO:
-                    asIsBase = 1.0 * 1000.0;
+                    isoBase = 1.0 * 1000.0;
                     break;
                 case UnitPrefixEnum.MEGA:
-                    asIsBase = 1.0 * 1000.0 * 1000.0;
+                    isoBase = 1.0 * 1000.0 * 1000.0;
                     break;
                 case UnitPrefixEnum.GIGA:
-                    asIsBase = 1.0 * 1000.0 * 1000.0 * 1000.0;
+                    isoBase = 1.0 * 1000.0 * 1000.0 * 1000.0;
                     break;
                 default:
                     UtilLib.Custom_Assert.ASSERT(false);
                     break;
             }
-            UtilLib.Custom_Assert.ASSERT(asIsBase != 0);
+            UtilLib.Custom_Assert.ASSERT(isoBase != 0);
 
-            UnitEnum asIsType;
+            UnitEnum isoType;
             switch (unitType) // Handle the special cases first
             {
                 case UnitEnum.GRAM:
-                    asIsType = UnitEnum.GRAM;
+                    isoType = UnitEnum.GRAM;
                     break;
                 case UnitEnum.LITER:
-                    asIsType = UnitEnum.LITER;
+                    isoType = UnitEnum.LITER;
                     break;
                 case UnitEnum.SECOND:
-                    asIsType = UnitEnum.SECOND;
+                    isoType = UnitEnum.SECOND;
                     break;
                 case UnitEnum.MINUTE: // Handle time
-                    asIsBase = asIsBase * 60.0;
-                    asIsType = UnitEnum.SECOND;
+                    isoBase = isoBase * 60.0;
+                    isoType = UnitEnum.SECOND;
                     break;
                 case UnitEnum.HOUR://
-                    asIsBase = asIsBase * (60.0 * 60);
-                    asIsType = UnitEnum.SECOND;
+                    isoBase = isoBase * (60.0 * 60);
+                    isoType = UnitEnum.SECOND;
                     break;
                 case UnitEnum.METER:
-                    asIsType = UnitEnum.METER;
+                    isoType = UnitEnum.METER;
                     break;
                 case UnitEnum.MILE_US:
-                    asIsBase = asIsBase * 1609.34721869; // According to common wisdom
-                    asIsType = UnitEnum.METER;
+                    isoBase = isoBase * 1609.34721869; // According to common wisdom
+                    isoType = UnitEnum.METER;
                     break;
                 case UnitEnum.INCH:
-                    asIsBase = asIsBase * 0.0254;
-                    asIsType = UnitEnum.METER;
+                    isoBase = isoBase * 0.0254;
+                    isoType = UnitEnum.METER;
                     break;
                 case UnitEnum.CM:
-                    asIsBase = asIsBase * (1.0 / 100.0);
-                    asIsType = UnitEnum.METER;
+                    isoBase = isoBase * (1.0 / 100.0);
+                    isoType = UnitEnum.METER;
                     break;
                 case UnitEnum.MOL:
-                    asIsType = UnitEnum.MOL;
+                    isoType = UnitEnum.MOL;
                     break;
                 case UnitEnum.INTERNATIONAL_UNIT:
-                    asIsType = UnitEnum.INTERNATIONAL_UNIT;
+                    isoType = UnitEnum.INTERNATIONAL_UNIT;
                     break;
                 case UnitEnum.UNIT:
-                    asIsType = UnitEnum.UNIT;
+                    isoType = UnitEnum.UNIT;
                     break;
                 case UnitEnum.PERCENT:
-                    asIsType = UnitEnum.PERCENT;
+                    isoType = UnitEnum.PERCENT;
                     break;
                 case UnitEnum.VARIABLE:
-                    asIsType = UnitEnum.VARIABLE;
+                    isoType = UnitEnum.VARIABLE;
                     break;
                 default:
                     UtilLib.Custom_Assert.ASSERT(false);
@@ -199,12 +199,12 @@ namespace DrugLib
 
             // The prefix and unit factor is raised to the exponent. For example, km² gives (1000)²
             // = 1e6 m², and ml^-1 gives 1000 per liter.
-            double calc = Math.Pow(asIsBase, exponent);
-            return new Pair<double, UnitElement>(calc, new UnitElement(asIsType, UnitPrefixEnum.PLAIN, exponent));
+            double calc = Math.Pow(isoBase, exponent);
+            return new Pair<double, UnitElement>(calc, new UnitElement(isoType, UnitPrefixEnum.PLAIN, exponent));
         }
 
         /// <summary>
-        /// Refactors the current ufix if it is possible to refactor it. The value "change" tells how much the ufix is to be changed.
+        /// Refactors the current prefix if it is possible to refactor it. The value "change" tells how much the prefix is to be changed.
         /// </summary>
         /// <returns>The factor to be multiplied with value, and the changed unit.</returns>
         public Pair<double, UnitElement> refactor(int change)
@@ -224,21 +224,21 @@ namespace DrugLib
                     return new Pair<double, UnitElement>(1.0, new UnitElement(unitType, prefix, exponent));
             }
 
-            UnitPrefixEnum newUfixPrefix;
+            UnitPrefixEnum newPrefix;
             try
             {
                 // Relies on the prefix enum values being consecutive in scale order. The cast
                 // itself does not throw for out-of-range values, so a prefix past NANO or GIGA is
                 // thrown here and the catch keeps the current prefix.
-                newUfixPrefix = (UnitPrefixEnum)((int)prefix + change); // << Swichtchy switchy! Hope it works :-)
-                if (!Enum.IsDefined(typeof(UnitPrefixEnum), newUfixPrefix)) throw new ArgumentOutOfRangeException("change");
+                newPrefix = (UnitPrefixEnum)((int)prefix + change); // << Swichtchy switchy! Hope it works :-)
+                if (!Enum.IsDefined(typeof(UnitPrefixEnum), newPrefix)) throw new ArgumentOutOfRangeException("change");
             }
             catch (Exception ex)
             {
-                newUfixPrefix = prefix;
+                newPrefix = prefix;
             }
 
-            UnitElement refactored = new UnitElement(unitType, newUfixPrefix, exponent);
+            UnitElement refactored = new UnitElement(unitType, newPrefix, exponent);
 
             Pair<double, UnitElement> originalIso = getAsIsoElement();
             Pair<double, UnitElement> newIso = refactored.getAsIsoElement();
