@@ -26,9 +26,9 @@ namespace DrugLib
 		}
 		
         private List<Drug> drugList = new List<Drug>();
-        private Dictionary<Zalrevel.DrugFileLib.Enumerations.DrugCategoryEnum, string> categoryList = new Dictionary<Zalrevel.DrugFileLib.Enumerations.DrugCategoryEnum, string>();
+        private Dictionary<DrugCategoryEnum, string> categoryList = new Dictionary<DrugCategoryEnum, string>();
 
-        private Dictionary<Zalrevel.DrugFileLib.Enumerations.AdminTypeEnum, string> routeList = new Dictionary<Zalrevel.DrugFileLib.Enumerations.AdminTypeEnum, string>();
+        private Dictionary<AdminTypeEnum, string> routeList = new Dictionary<AdminTypeEnum, string>();
 
         private DrugList()
         {
@@ -121,10 +121,10 @@ namespace DrugLib
 
         public List<Drug> getDrugs()
         {
-            IComparer<Drug> bsi = new DrugSortingClass();
+            IComparer<Drug> comparer = new DrugSortingClass();
             // Sorts the stored list in place and returns it, so callers share and can change the
             // catalogue itself.
-            drugList.Sort(bsi);
+            drugList.Sort(comparer);
             return drugList;
         }
 
@@ -213,8 +213,8 @@ namespace DrugLib
                     catDrugList.Add(d);
             }
 
-            IComparer<Drug> bsi = new DrugSortingClass();
-            catDrugList.Sort(bsi);
+            IComparer<Drug> comparer = new DrugSortingClass();
+            catDrugList.Sort(comparer);
 
             return catDrugList;
 
@@ -228,12 +228,12 @@ namespace DrugLib
         public string getCategoryName(DrugCategoryEnum category)
         {
             // Throws when the category was not met while loading.
-            return categoryList[category].ToString();
+            return categoryList[category];
         }
 
         public string getRouteName(AdminTypeEnum route)
         {
-            return routeList[route].ToString();
+            return routeList[route];
 
         }
     }
@@ -433,7 +433,7 @@ namespace DrugLib
         private double amountIncrement;
         private double doseIncrement;
         private Drug drug;
-        private bool hasFixedDose = new Boolean();
+        private bool hasFixedDose;
         private bool multiplyDefValWithConcentration;
         private bool inited;
         private bool defaultAdjustDividend;
@@ -1034,13 +1034,13 @@ namespace DrugLib
 			
 			// The any-route value has no enum name, so it is matched by its text and translated
 			// through the route table.
-			if(s == "AdminTypeEnum_" + DrugLib.Drug.AnyRoute)
+			if(s == "AdminTypeEnum_" + Drug.AnyRoute)
 			{
-				retVal = UnifiedTranslation.Translator.TranslateDrugRoute("ANYROUTE",false);
+				retVal = Translator.TranslateDrugRoute("ANYROUTE",false);
 			}
 			else
 			{
-				retVal = UnifiedTranslation.Translator.TranslateDrug(s, false);
+				retVal = Translator.TranslateDrug(s, false);
 			}
 				
             if (retVal != null)

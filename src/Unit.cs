@@ -341,7 +341,6 @@ namespace DrugLib {
                                 p1.Second.unit[i].exponent != p2.Second.unit[i].exponent) {
                                     bFail = true;
                                 }
-                                string desc = p1.Second.unit[i].toString(); //debug
                                 if (bFail) {
                                     break;
                                 }

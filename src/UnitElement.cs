@@ -137,10 +137,10 @@ namespace DrugLib
                     isoBase = 1.0 * 1000.0 * 1000.0 * 1000.0;
                     break;
                 default:
-                    UtilLib.Custom_Assert.ASSERT(false);
+                    Custom_Assert.ASSERT(false);
                     break;
             }
-            UtilLib.Custom_Assert.ASSERT(isoBase != 0);
+            Custom_Assert.ASSERT(isoBase != 0);
 
             UnitEnum isoType;
             switch (unitType) // Handle the special cases first
@@ -193,7 +193,7 @@ namespace DrugLib
                     isoType = UnitEnum.VARIABLE;
                     break;
                 default:
-                    UtilLib.Custom_Assert.ASSERT(false);
+                    Custom_Assert.ASSERT(false);
                     return new Pair<double,UnitElement>(0, new UnitElement());
             }
 
@@ -233,7 +233,7 @@ namespace DrugLib
                 newPrefix = (UnitPrefixEnum)((int)prefix + change); // << Swichtchy switchy! Hope it works :-)
                 if (!Enum.IsDefined(typeof(UnitPrefixEnum), newPrefix)) throw new ArgumentOutOfRangeException("change");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 newPrefix = prefix;
             }
@@ -262,7 +262,7 @@ namespace DrugLib
                     case UnitPrefixEnum.KILO  : res += Util._("k");  break;
                     case UnitPrefixEnum.MEGA  : res += Util._("M");  break;
                     case UnitPrefixEnum.GIGA  : res += Util._("G");  break;
-                    default: UtilLib.Custom_Assert.ASSERT(false); break;
+                    default: Custom_Assert.ASSERT(false); break;
                 }
 
                 switch (unitType) {
@@ -280,7 +280,7 @@ namespace DrugLib
                     case UnitEnum.UNIT          : res += Util._("units"); break;
                     case UnitEnum.PERCENT       : res += Util._("%");    break;
                     case UnitEnum.VARIABLE      : res += Util._("g");    break;
-                    default: UtilLib.Custom_Assert.ASSERT(false); break;
+                    default: Custom_Assert.ASSERT(false); break;
                 }
 
                 // With alwaysPositiveExponent set, the caller supplies the division sign. For

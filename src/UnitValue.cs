@@ -178,9 +178,7 @@ namespace DrugLib {
                 dbl *= factorUnitPair.First;
                 factor10Exp = Util.firstDigitPos(dbl);
             }
-            // The pair's factor slot is reused to hold the scaled value.
-            factorUnitPair.First = dbl;
-            return new UnitValue(factorUnitPair.First, factorUnitPair.Second);
+            return new UnitValue(dbl, factorUnitPair.Second);
         }
     }
 }
