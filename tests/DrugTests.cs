@@ -126,7 +126,7 @@ namespace DrugLib.Tests
                 catalogue.getDrugs().Select(d => d.ToString()));
             Assert.Equal(new[] { "Adrenaline", "Dopamine" },
                 catalogue.getDrugsByCategory(DrugCategoryEnum.CARDIOVASCULAR).Select(d => d.getName()));
-            Assert.Empty(catalogue.getDrugsByCategory(DrugCategoryEnum.ANAESTHETIC).Where(d => d.getId() == DrugEnum.Ketamine));
+            Assert.DoesNotContain(catalogue.getDrugsByCategory(DrugCategoryEnum.ANAESTHETIC), d => d.getId() == DrugEnum.Ketamine);
 
             Assert.Equal("Electrolytes", catalogue.getCategoryName(DrugCategoryEnum.ELECTROLYTE));
             Assert.Equal("Intravenous infusion", catalogue.getRouteName(AdminTypeEnum.AdministerationVenousInfusion));
